@@ -139,6 +139,20 @@ namespace GALMEZA.Vision.Camera.Interfaces
         public int BinningY { get; }
         public BalanceWhiteAuto BalanceWhiteAuto { get; }
     }
+
+    /// <summary>
+    /// The settings that ReConfigureCamera changes: pixel type, flips and AOI.
+    /// </summary>
+    public interface ICameraSingleProperties : ICameraPixelTypeProperties, ICameraFlipProperties, ICameraAOIProperties
+    {
+    }
+
+    /// <summary>
+    /// Every camera setting: the preset group and the single properties.
+    /// </summary>
+    public interface ICameraProperties : ICameraPresetProperties, ICameraSingleProperties
+    {
+    }
 }
 
 namespace GALMEZA.Vision.Camera
