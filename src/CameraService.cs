@@ -1,8 +1,11 @@
 using GALMEZA.Vision.Camera.Interfaces;
+using GALMEZA.Vision.Camera.Models;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.Linq;
 
 namespace GALMEZA.Vision.Camera
 {
@@ -165,5 +168,159 @@ namespace GALMEZA.Vision.Camera.Interfaces
         /// assigned there as it is. The values are text for display.
         /// </summary>
         Dictionary<int, string> GetAvailablePixelTypes();
+    }
+}
+
+namespace GALMEZA.Vision.Camera
+{
+    /// <summary>
+    /// The camera service over the cameras that the caller's factory makes from a serial number
+    /// (USB, GigE, Mock, ...). Cameras are found by their SerialNumber in CameraCollection.
+    /// </summary>
+    public class CameraService : ICameraService
+    {
+        /// <summary>
+        /// The connection timeout in seconds that OpenCamera hands to IBaseCamera.Connect.
+        /// </summary>
+        public const int ConnectionTimeout = 5;
+
+        private readonly Func<string, IBaseCamera> _cameraFactory;
+
+        public event OnCameraConnected OnConnected;
+        public event OnCameraDisconnected OnDisconnected;
+        public event OnCameraConnectionLost OnConnectionLost;
+        public event OnImageGrabErrorEvent OnImageGrabError;
+        public event BitmapCollectionUpdatedEvent OnBitmapCollectionUpdated;
+
+        public ObservableCollection<IBaseCamera> CameraCollection { get; set; } = new ObservableCollection<IBaseCamera>();
+
+        public CameraService(Func<string, IBaseCamera> cameraFactory)
+        {
+            _cameraFactory = cameraFactory;
+        }
+
+        public void RegisterCamera(string serialNumber, bool openDevice)
+        {
+            if (!IsCameraRegistered(serialNumber))
+            {
+                var camera = _cameraFactory(serialNumber);
+                camera.OnConnected += RaiseConnected;
+                camera.OnDisconnected += RaiseDisconnected;
+                camera.OnConnectionLost += RaiseConnectionLost;
+                camera.OnImageGrabError += RaiseImageGrabError;
+                camera.OnImageGrabbed += RaiseImageGrabbed;
+                CameraCollection.Add(camera);
+            }
+
+            if (openDevice)
+                OpenCamera(serialNumber);
+        }
+
+        public void DeregisterCamera(string serialNumber)
+        {
+            var camera = FindCamera(serialNumber);
+            if (camera is null)
+                return;
+
+            camera.StopLiveCapture();
+            camera.Disconnect();
+            camera.OnConnected -= RaiseConnected;
+            camera.OnDisconnected -= RaiseDisconnected;
+            camera.OnConnectionLost -= RaiseConnectionLost;
+            camera.OnImageGrabError -= RaiseImageGrabError;
+            camera.OnImageGrabbed -= RaiseImageGrabbed;
+            CameraCollection.Remove(camera);
+        }
+
+        public void DeregisterAllCameras()
+        {
+            foreach (var serialNumber in CameraCollection.Select(camera => camera.SerialNumber).ToList())
+                DeregisterCamera(serialNumber);
+        }
+
+        public bool IsCameraRegistered(string serialNumber) => FindCamera(serialNumber) is not null;
+
+        public bool IsCameraOpen(string serialNumber, ReturnHandling returnHandling)
+        {
+            var camera = FindCamera(serialNumber);
+            if (camera is not null && !camera.IsConnected && camera.NeedsReconnection())
+                camera.AttemptReconnection();
+
+            return Answer(camera?.IsConnected == true, returnHandling, $"Camera {serialNumber} is not registered or not open");
+        }
+
+        public bool IsCameraGrabbing(string serialNumber, ReturnHandling returnHandling) =>
+            Answer(FindCamera(serialNumber)?.IsGrabbing == true, returnHandling, $"Camera {serialNumber} is not registered or not grabbing");
+
+        public void OpenCamera(string serialNumber) => RegisteredCamera(serialNumber).Connect(serialNumber, ConnectionTimeout);
+
+        public void CloseCamera(string serialNumber) => RegisteredCamera(serialNumber).Disconnect();
+
+        public void ConfigureCamera(string serialNumber, ICameraProperties cameraProperties) =>
+            OpenedCamera(serialNumber).ConfigureCamera(cameraProperties);
+
+        public void ReConfigureCamera(string serialNumber, ICameraSingleProperties cameraProperties)
+        {
+            var camera = OpenedCamera(serialNumber);
+            camera.ConfigureCamera(new BaseCameraProperties(cameraProperties, camera));
+        }
+
+        public Bitmap Capture(string serialNumber, int captureTimeout) => OpenedCamera(serialNumber).Capture(captureTimeout);
+
+        public List<Bitmap> Capture(IEnumerable<string> serialNumbers, int captureTimeout) =>
+            serialNumbers.Select(serialNumber => Capture(serialNumber, captureTimeout)).ToList();
+
+        public List<Bitmap> CaptureAllCameras(int captureTimeout) =>
+            Capture(CameraCollection.Select(camera => camera.SerialNumber).ToList(), captureTimeout);
+
+        public void StartLiveCapture(IEnumerable<string> serialNumbers)
+        {
+            foreach (var serialNumber in serialNumbers)
+                OpenedCamera(serialNumber).StartLiveCapture();
+        }
+
+        public void StopLiveCapture(IEnumerable<string> serialNumbers)
+        {
+            foreach (var serialNumber in serialNumbers)
+                OpenedCamera(serialNumber).StopLiveCapture();
+        }
+
+        public void SetCameraOrientation(string serialNumber, bool flipX, bool flipY) =>
+            OpenedCamera(serialNumber).SetOrientation(flipX, flipY);
+
+        /// <summary>
+        /// The System.Drawing.Imaging.PixelFormat values named Format..., by value.
+        /// </summary>
+        public Dictionary<int, string> GetAvailablePixelTypes() =>
+            Enum.GetValues<PixelFormat>().Where(format => format.ToString().StartsWith("Format"))
+                .ToDictionary(format => (int)format, format => format.ToString());
+
+        public void Dispose() => DeregisterAllCameras();
+
+        private IBaseCamera FindCamera(string serialNumber) =>
+            CameraCollection.FirstOrDefault(camera => camera.SerialNumber == serialNumber);
+
+        private IBaseCamera RegisteredCamera(string serialNumber) =>
+            FindCamera(serialNumber) ?? throw new InvalidOperationException($"Camera {serialNumber} is not registered");
+
+        private IBaseCamera OpenedCamera(string serialNumber)
+        {
+            IsCameraOpen(serialNumber, ReturnHandling.ThrowException);
+            return FindCamera(serialNumber);
+        }
+
+        private static bool Answer(bool answer, ReturnHandling returnHandling, string failure)
+        {
+            if (!answer && returnHandling == ReturnHandling.ThrowException)
+                throw new InvalidOperationException(failure);
+            return answer;
+        }
+
+        private void RaiseConnected(string serialNumber) => OnConnected?.Invoke(serialNumber);
+        private void RaiseDisconnected(string serialNumber) => OnDisconnected?.Invoke(serialNumber);
+        private void RaiseConnectionLost(string serialNumber) => OnConnectionLost?.Invoke(serialNumber);
+        private void RaiseImageGrabError(string serialNumber, string details) => OnImageGrabError?.Invoke(serialNumber, details);
+        private void RaiseImageGrabbed(string serialNumber, Bitmap bitmap) =>
+            OnBitmapCollectionUpdated?.Invoke(new[] { new RetrievedBitmapSet(serialNumber, bitmap) });
     }
 }
